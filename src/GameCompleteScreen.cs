@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class GameCompleteScreen : MonoBehaviour
+{
+    public void Menu()
+    {
+        SceneController.Instance.LoadScene("Menu");
+    }
+}
