@@ -64,6 +64,11 @@ public class Orchestrator : MonoBehaviour
     private void Start()
     {
         _levelCompletedTrigger.OnLevelCompleted.AddListener(CompleteLevel);
+
+        foreach (DeathTrigger deathTrigger in FindObjectsByType<DeathTrigger>(FindObjectsInactive.Include))
+        {
+            deathTrigger.OnDeath.AddListener(Die);
+        }
         
         _cinemachineCamera.enabled = false;
         _bindingsApplied = new bool[_allBindings.Length];

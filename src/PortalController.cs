@@ -31,7 +31,7 @@ public class PortalController : MonoBehaviour
             return;
         }
 
-        if (_channel == PortalChannel.None)
+        if (_channel == PortalChannel.Unactive)
         {
             return;
         }
