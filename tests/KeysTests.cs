@@ -57,8 +57,8 @@ public class KeysTests : GameTest
         Assert.Equal("Level2", SceneName);
         Assert.Null(Get<Image>("MoveLeft").sprite);
 
-        Do("click Start");
-        Assert.True(Find("StartPopup").activeSelf);
+        Do("click Start", "click Yes", "hold a", "wait 0.3");
+        Assert.Equal(0, Player.position.x, 3);
     }
 
     [Fact]

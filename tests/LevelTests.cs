@@ -128,8 +128,16 @@ public class LevelTests : GameTest
     public void ThePendulumSwingsAndTheFallingObjectDropsOntoItsTarget()
     {
         Transform pendulum = Find("Pendulum").transform;
-        Assert.True(Until(() => pendulum.eulerAngles.z > 20 && pendulum.eulerAngles.z < 30));
-        Assert.True(Until(() => pendulum.eulerAngles.z > 330 && pendulum.eulerAngles.z < 340));
+        float angle = Mathf.DeltaAngle(0, pendulum.eulerAngles.z), lowest = 0, highest = 0;
+        Until(() =>
+        {
+            float next = Mathf.DeltaAngle(0, pendulum.eulerAngles.z);
+            Assert.InRange(next - angle, -3, 3);
+            (angle, lowest, highest) = (next, System.MathF.Min(lowest, next), System.MathF.Max(highest, next));
+            return false;
+        }, 7);
+        Assert.Equal(-25, lowest, 0.5f);
+        Assert.Equal(25, highest, 0.5f);
 
         Do("hold d", "wait 0.5");
         Assert.Equal(8, Find("Rock").transform.position.y);
