@@ -93,8 +93,8 @@ public static class Scenes
         Box(Make("Ground", null, 16, -0.5f), 50, 1, false).gameObject.layer = GROUND_LAYER;
         Box(Make("Ladder", null, -4, 2.5f), 1, 5, true).gameObject.layer = LADDER_LAYER;
 
-        GameObject door = Make("Door", null, 22, 5);
-        Box(door, 0.5f, 10, false).gameObject.layer = GROUND_LAYER;
+        GameObject door = Make("Door", null, 22, 10);
+        Box(door, 0.5f, 20, false).gameObject.layer = GROUND_LAYER;
         GameObject lever = Make("Lever", null, 3, 0.5f, typeof(Animator), typeof(LeverController));
         Box(lever, 1, 1, true);
         lever.GetComponent<Animator>().AddEvent("Active", true, 0.3f, nameof(LeverController.AnimationFinished), false);

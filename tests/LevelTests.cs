@@ -83,10 +83,10 @@ public class LevelTests : GameTest
         Do("hold d");
         Until(() => Player.position.x > 2.8f);
         Do("release d", "wait 0.2", "press e", "wait 1.2");
-        Assert.Equal(8.5f, Find("Door").transform.position.y, 3);
+        Assert.Equal(13.5f, Find("Door").transform.position.y, 3);
 
         Do("press e", "wait 1.2");
-        Assert.Equal(5f, Find("Door").transform.position.y, 3);
+        Assert.Equal(10f, Find("Door").transform.position.y, 3);
     }
 
     [Fact]
