@@ -24,7 +24,6 @@ namespace UnityEngine
 
         public static float Distance(Vector2 a, Vector2 b) => (a - b).magnitude;
         public static Vector2 MoveTowards(Vector2 current, Vector2 target, float maxDelta) => Vector3.MoveTowards(current, target, maxDelta);
-        public override string ToString() => $"({x:0.00}, {y:0.00})";
     }
 
     public struct Vector3
@@ -75,7 +74,6 @@ namespace UnityEngine
         public static Color gold => new Color(1, 0.84f, 0);
 
         public static Color operator *(Color x, Color y) => new Color(x.r * y.r, x.g * y.g, x.b * y.b, x.a * y.a);
-        public override string ToString() => $"({r:0.00}, {g:0.00}, {b:0.00}, {a:0.00})";
     }
 
     public static class Mathf
