@@ -4,7 +4,9 @@ using Xunit;
 
 public class LevelTests : GameTest
 {
-    private static Vector2 Velocity => Player.GetComponent<Rigidbody2D>().linearVelocity;
+    private static Rigidbody2D Body => Player.GetComponent<Rigidbody2D>();
+
+    private static Vector2 Velocity => Body.linearVelocity;
 
     public LevelTests()
     {
@@ -37,19 +39,19 @@ public class LevelTests : GameTest
     public void LaddersAreClimbedLeftSidewaysAndJumpedOff()
     {
         Do("hold a");
-        Assert.True(Until(() => Player.GetComponent<Rigidbody2D>().gravityScale == 0));
+        Assert.True(Until(() => Body.gravityScale == 0));
         Do("hold w", "wait 0.5", "release w", "wait 0.3");
         Assert.InRange(Player.position.y, 1.5f, 2.5f);
         Assert.Contains("sound LadderStep", Output.ToString());
 
         Do("release a", "hold d", "wait 0.1");
         Assert.True(Velocity.x > 0);
-        Assert.Equal(1, Player.GetComponent<Rigidbody2D>().gravityScale);
+        Assert.Equal(1, Body.gravityScale);
 
         Do("release d", "hold a");
-        Assert.True(Until(() => Player.GetComponent<Rigidbody2D>().gravityScale == 0));
+        Assert.True(Until(() => Body.gravityScale == 0));
         Do("press space");
-        Assert.Equal(1, Player.GetComponent<Rigidbody2D>().gravityScale);
+        Assert.Equal(1, Body.gravityScale);
         Assert.True(Velocity.x > 0 && Velocity.y > 0);
     }
 
@@ -170,7 +172,7 @@ public class LevelTests : GameTest
         Assert.Contains("particles LevelCompleteParticles(Clone)", Output.ToString());
 
         Do("release d");
-        StartLevel("a d w s space e");
+        StartLevel();
         Do("wait 0.1");
         GoToPortalB();
         Do("hold d");
