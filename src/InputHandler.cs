@@ -60,7 +60,7 @@ public class InputHandler : SingletonBehaviour<InputHandler>
             InteractTriggered?.Invoke();
         }
 
-        if (InputSystem.FindControl(ESCAPE_PATH).wasPressedThisFrame)
+        if ((InputSystem.FindControl(ESCAPE_PATH) as ButtonControl)?.wasPressedThisFrame == true)
         {
             EscapeTriggered?.Invoke();
         }
@@ -78,6 +78,6 @@ public class InputHandler : SingletonBehaviour<InputHandler>
             return null;
         }
 
-        return InputSystem.FindControl(bindingPath);
+        return InputSystem.FindControl(bindingPath) as ButtonControl;
     }
 }

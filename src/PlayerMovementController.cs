@@ -330,7 +330,7 @@ public class PlayerMovementController : MonoBehaviour
     private void CheckGround()
     {
         ContactFilter2D filter = new ContactFilter2D();
-        filter.layerMask = _groundLayer;
+        filter.SetLayerMask(_groundLayer);
 
         _groundColliders = Physics2D.OverlapCollider(_groundCheck, filter, Allocator.Temp).ToArray();
 

@@ -217,7 +217,7 @@ namespace UnityEngine.UI
 
 namespace UnityEngine.InputSystem.Controls
 {
-    public class ButtonControl
+    public class ButtonControl : InputControl
     {
         public bool isPressed { get; internal set; }
         public bool wasPressedThisFrame { get; internal set; }
@@ -229,11 +229,15 @@ namespace UnityEngine.InputSystem
 {
     using UnityEngine.InputSystem.Controls;
 
+    public class InputControl
+    {
+    }
+
     public static class InputSystem
     {
         internal static readonly Dictionary<string, ButtonControl> Controls = new Dictionary<string, ButtonControl>();
 
-        public static ButtonControl FindControl(string path) => Controls.TryGetValue(path, out ButtonControl control) ? control : Controls[path] = new ButtonControl();
+        public static InputControl FindControl(string path) => Controls.TryGetValue(path, out ButtonControl control) ? control : Controls[path] = new ButtonControl();
     }
 }
 

@@ -87,7 +87,7 @@ namespace UnityEngine
 
         public static void Key(string key, bool down)
         {
-            ButtonControl control = InputSystem.InputSystem.FindControl("<Keyboard>/" + key);
+            ButtonControl control = (ButtonControl)InputSystem.InputSystem.FindControl("<Keyboard>/" + key);
             control.wasPressedThisFrame |= down && !control.isPressed;
             control.wasReleasedThisFrame |= !down && control.isPressed;
             control.isPressed = down;

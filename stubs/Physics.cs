@@ -19,6 +19,13 @@ namespace UnityEngine
     public struct ContactFilter2D
     {
         public LayerMask layerMask;
+        public bool useLayerMask;
+
+        public void SetLayerMask(LayerMask mask)
+        {
+            layerMask = mask;
+            useLayerMask = true;
+        }
     }
 
     public class PhysicsMaterial2D : Object
@@ -146,7 +153,7 @@ namespace UnityEngine
         private static HashSet<(Collider2D, Collider2D)> _triggers = new HashSet<(Collider2D, Collider2D)>();
 
         public static NativeArray<Collider2D> OverlapCollider(Collider2D collider, ContactFilter2D contactFilter, Allocator allocator) =>
-            new NativeArray<Collider2D>(Active().Where(c => c != collider && c.Overlaps(collider) && (contactFilter.layerMask.value & 1 << c.gameObject.layer) != 0).ToArray());
+            new NativeArray<Collider2D>(Active().Where(c => c != collider && c.Overlaps(collider) && (!contactFilter.useLayerMask || (contactFilter.layerMask.value & 1 << c.gameObject.layer) != 0)).ToArray());
 
         private static Collider2D[] Active() =>
             Engine.Objects.Where(go => go.activeInHierarchy && !go._destroyPending).SelectMany(go => go._components.OfType<Collider2D>())

@@ -33,6 +33,9 @@ public class LevelTests : GameTest
 
         Do("release space", "wait 1", "hold space", "wait 0.1", "release space");
         Assert.InRange(Highest(), 1.5f, 3.5f);
+
+        Do("hold space", "wait 0.5", "release space", "wait 0.1", "press space", "wait 0.3");
+        Assert.True(Velocity.y < 0);
     }
 
     [Fact]
