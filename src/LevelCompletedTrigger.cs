@@ -10,7 +10,7 @@ public class LevelCompletedTrigger: MonoBehaviour
         if (other.gameObject.CompareTag("Player"))
         {
             OnLevelCompleted?.Invoke();
-            SingletonBehaviour<ParticlesController>.Instance.PlayParticle(ParticlesController.ParticleType.LevelComplete, transform.position);
+            ParticlesController.Instance.PlayParticle(ParticlesController.ParticleType.LevelComplete, transform.position);
             
             Destroy(gameObject);
         }

@@ -22,7 +22,7 @@ public class LeverController: MonoBehaviour
     private void Start()
     {
         _animator = GetComponent<Animator>();
-        _inputHandler = SingletonBehaviour<InputHandler>.Instance;
+        _inputHandler = InputHandler.Instance;
 
         int transformCount = _attachedTransforms.Length;
 

@@ -72,7 +72,7 @@ public class Orchestrator : MonoBehaviour
         
         _cinemachineCamera.enabled = false;
         _bindingsApplied = new bool[_allBindings.Length];
-        _sceneController = SingletonBehaviour<SceneController>.Instance;
+        _sceneController = SceneController.Instance;
         
         LoadSavedBindings();
 
@@ -91,7 +91,7 @@ public class Orchestrator : MonoBehaviour
     {
         int levelId = int.Parse(_sceneController.CurrentSceneName.Replace("Level", ""));
 
-        if (!SingletonBehaviour<BindingSaveManager>.Instance.HasSavedBindings(levelId))
+        if (!BindingSaveManager.Instance.HasSavedBindings(levelId))
         {
             return;
         }
@@ -100,7 +100,7 @@ public class Orchestrator : MonoBehaviour
         
         foreach (BindingSlot slot in _allBindings)
         {
-            string savedBindingPath = SingletonBehaviour<BindingSaveManager>.Instance.LoadBinding(levelId, slot.Action);
+            string savedBindingPath = BindingSaveManager.Instance.LoadBinding(levelId, slot.Action);
             
             if (string.IsNullOrEmpty(savedBindingPath))
             {
@@ -163,7 +163,7 @@ public class Orchestrator : MonoBehaviour
 
         foreach (BindingSlot slot in _allBindings)
         {
-            SingletonBehaviour<BindingSaveManager>.Instance.SaveBinding(levelId, slot.Action, slot.BindingPath);
+            BindingSaveManager.Instance.SaveBinding(levelId, slot.Action, slot.BindingPath);
         }
     }
 
@@ -211,7 +211,7 @@ public class Orchestrator : MonoBehaviour
 
         yield return new WaitForSeconds(_deathDuration);
         
-        SingletonBehaviour<SceneController>.Instance.RestartScene(LevelStartMode.ConfigureBindings);
+        SceneController.Instance.RestartScene(LevelStartMode.ConfigureBindings);
     }
 
     private void SetDeathCameraTarget(Transform target)
@@ -243,7 +243,7 @@ public class Orchestrator : MonoBehaviour
 
     private void CompleteLevel()
     {
-        int levelId = int.Parse(SingletonBehaviour<SceneController>.Instance.CurrentSceneName.Replace("Level", ""));
+        int levelId = int.Parse(SceneController.Instance.CurrentSceneName.Replace("Level", ""));
         PlayerPrefs.SetInt($"CompletedLevel_{levelId}", 1);
         PlayerPrefs.Save();
 

@@ -11,8 +11,8 @@ public class PauseController : MonoBehaviour
 
     private void Start()
     {
-        _inputHandler = SingletonBehaviour<InputHandler>.Instance;
-        _sceneController = SingletonBehaviour<SceneController>.Instance;
+        _inputHandler = InputHandler.Instance;
+        _sceneController = SceneController.Instance;
         
         _pausePanel.SetActive(false);
         Time.timeScale = 1f;
