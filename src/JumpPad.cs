@@ -9,7 +9,7 @@ public class JumpPad : MonoBehaviour
     {
         if (other.gameObject.TryGetComponent(out PlayerMovementController player))
         {
-            player.JumpadJump(_jumpForce);
+            player.JumpPadJump(_jumpForce);
         }
     }
 }

@@ -286,7 +286,7 @@ public class PlayerMovementController : MonoBehaviour
         _rigidbody.linearVelocity = new Vector2(_rigidbody.linearVelocity.x, _jumpForce);
     }
 
-    public void JumpadJump(float jumpForce)
+    public void JumpPadJump(float jumpForce)
     {
         _coyoteTimer = 0;
         _rigidbody.linearVelocity = new Vector2(_rigidbody.linearVelocity.x, jumpForce);
@@ -370,15 +370,15 @@ public class PlayerMovementController : MonoBehaviour
             _movingPlatform = movingPlatform;
         }
 
-        other.collider.sharedMaterial = SetPhysicsMaterial(other.collider);
+        other.collider.sharedMaterial = GetPhysicsMaterial(other.collider);
     }
 
     private void OnCollisionStay2D(Collision2D other)
     {
-        other.collider.sharedMaterial = SetPhysicsMaterial(other.collider);
+        other.collider.sharedMaterial = GetPhysicsMaterial(other.collider);
     }
 
-    private PhysicsMaterial2D SetPhysicsMaterial(Collider2D collider)
+    private PhysicsMaterial2D GetPhysicsMaterial(Collider2D collider)
     {
         if (_isGrounded && _groundColliders.Contains(collider))
         {
