@@ -53,7 +53,6 @@ public class FallingObjectTrigger : MonoBehaviour
             Destroy(gameObject);
         }
 
-        Vector3 moveTowardsTargetPos = Vector3.MoveTowards(objectPosition, _target.position, Time.deltaTime * _velocity);
-        _object.position = moveTowardsTargetPos;
+        _object.position = Vector3.MoveTowards(objectPosition, _target.position, Time.deltaTime * _velocity);
     }
 }

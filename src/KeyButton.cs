@@ -51,9 +51,7 @@ public class KeyButton : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDra
 
     public void OnDrag(PointerEventData eventData)
     {
-        bool parentRectTransformDistance = RectTransformUtility.ScreenPointToLocalPointInRectangle(_parentRectTransform, eventData.position, eventData.pressEventCamera, out Vector2 position);
-        
-        if (parentRectTransformDistance)
+        if (RectTransformUtility.ScreenPointToLocalPointInRectangle(_parentRectTransform, eventData.position, eventData.pressEventCamera, out Vector2 position))
         {
             _targetPosition = position;
         }

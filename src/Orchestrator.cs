@@ -149,10 +149,9 @@ public class Orchestrator : MonoBehaviour
         _forceGameStartPopup.SetActive(false);
         
         _cachedPlayer = Instantiate(_player, _playerSpawnPos, Quaternion.identity);
-        Transform playerTransform = _cachedPlayer.transform;
         
         _cinemachineCamera.enabled = true;
-        _cinemachineCamera.Target.TrackingTarget = playerTransform.Find("CameraTarget");
+        _cinemachineCamera.Target.TrackingTarget = _cachedPlayer.transform.Find("CameraTarget");
 
         _onLevelCompleted.AddListener(_cachedPlayer.GetComponent<PlayerMovementController>().LevelCompleted);
     }
