@@ -196,7 +196,7 @@ public class Orchestrator : MonoBehaviour
 
         _gameEnded = true;
 
-        CinemachinePositionComposer composer = _cinemachineCamera.gameObject.GetComponent<CinemachinePositionComposer>();
+        CinemachinePositionComposer composer = _cinemachineCamera.GetComponent<CinemachinePositionComposer>();
         composer.TargetOffset = Vector3.zero;
         
         StartCoroutine(DeathSequence());

@@ -258,7 +258,7 @@ public class PlayerMovementController : MonoBehaviour
 
         CameraShakeController.Instance.Shake(4f, 0.3f);
 
-        CameraShakeController.Instance.gameObject.GetComponent<CinemachineConfiner2D>().enabled = false;
+        CameraShakeController.Instance.GetComponent<CinemachineConfiner2D>().enabled = false;
 
         Debug.Log("die");
         GetComponentInChildren<SpriteRenderer>().enabled = false;
