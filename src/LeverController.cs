@@ -118,7 +118,7 @@ public class LeverController: MonoBehaviour
                 }
                 case TransformType.Rotate:
                 {
-                    _targetRotations[i] = _startRotations[i] + new Vector3(0, 0, leverTransform.Rotate * (IsOn ? 1: 0));
+                    _targetRotations[i] = _startRotations[i] + new Vector3(0, 0, leverTransform.Rotate * value);
                     break;
                 }
                 case TransformType.Scale:

@@ -38,7 +38,7 @@ public class Pendulum : MonoBehaviour
 
     private float PendulumFunc(float t)
     {
-        return Tanh(_timer * _curvature) / Tanh(_curvature);
+        return Tanh(t * _curvature) / Tanh(_curvature);
     }
 
     private float Tanh(float x)
